@@ -97,7 +97,8 @@ namespace Example
         // Each active object with a sprite, back to front, and each character's health.
         private static void Show(TextWriter output)
         {
-            output.WriteLine($"scene {Engine.sceneName}, {Time.time:0.00} s, screen {Screen.width}x{Screen.height}, mouse {(Vector2)Input.mousePosition}");
+            output.WriteLine($"scene {Engine.sceneName}, {Time.time:0.00} s, screen {Screen.width}x{Screen.height}, mouse {(Vector2)Input.mousePosition}"
+                + (Camera.main ? $", camera {(Vector2)Camera.main.transform.position}" : ""));
             foreach (SpriteRenderer sprite in Engine.Objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<SpriteRenderer>())
                 .Where(s => s != null && s.sprite != null).OrderBy(s => s.sortingOrder))
             {

@@ -170,8 +170,8 @@ public class JobTests
     public void EnemyChasesAndPunchesThePlayerAndDiesDroppingItsPurse()
     {
         Player player = StartGame();
-        RunUntil(() => player.health < 20, 10);
-        Assert.Equal(19, player.health);
+        RunUntil(() => player.health < 40, 10);
+        Assert.Equal(39, player.health);
 
         Enemy enemy = Enemies().Single();
         typeof(Enemy).GetField("purse", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(enemy, 2);
@@ -202,7 +202,7 @@ public class JobTests
         Vector3 away = enemy.transform.position - player.transform.position;
         Aim(enemy.transform.position + away * (1.5f / away.magnitude));
         Play("frames 1", "space", "space", "space", "space");
-        Assert.Equal(16, player.health);
+        Assert.Equal(36, player.health);
         RunUntil(() => !enemy.gameObject.activeSelf, 20, player);
         Assert.Contains("sound: enemy_coin", output.ToString());
         Vector3 exit = enemy.transform.position;
@@ -214,8 +214,8 @@ public class JobTests
     public void CoinsAreHealthLostOnAHitPickedUpByTouchAndThrownWithSpace()
     {
         Player player = StartGame();
-        RunUntil(() => player.health < 20, 10);
-        Assert.Equal(19, player.health);
+        RunUntil(() => player.health < 40, 10);
+        Assert.Equal(39, player.health);
         Assert.Equal(1, Flying());
         Assert.True(player.isInvuln);
         // Blinking while invulnerable, which no punch gets through, for 0.65 s.
@@ -224,18 +224,18 @@ public class JobTests
         Assert.InRange(alphas.Count, 39, 41);
         Assert.Contains(0.4f, alphas);
         Assert.Equal(1, player.GetComponent<SpriteRenderer>().color.a);
-        Assert.Equal(19, player.health);
+        Assert.Equal(39, player.health);
 
         // Space throws a coin to the mouse; once landed, walking onto it takes it back.
         Aim(player.transform.position + new Vector3(0, 2, 0));
         Shield(player);
         Play("space");
-        Assert.Equal(18, player.health);
+        Assert.Equal(38, player.health);
         Coin coin = Engine.Objects.Select(o => o.GetComponent<Coin>()).Where(c => c != null)
             .OrderBy(c => Vector3.Distance(c.transform.position, player.transform.position)).First();
         RunUntil(() => coin.isActive, 9, player);
         Play("hold up");
-        RunUntil(() => player.health == 19, 1, player);
+        RunUntil(() => player.health == 39, 1, player);
         Play("release up");
         Assert.Matches("sound: coin_[12]", output.ToString());
         Shielded(player, 1);
@@ -253,7 +253,7 @@ public class JobTests
         StartGame();
         string Icons() => string.Concat(Enumerable.Range(0, 15).Select(i => HealthBar.instance.transform.GetChild(i))
             .Select(t => t.gameObject.activeSelf ? t.GetComponent<SpriteRenderer>().sprite.name.Substring(7, 1) : "-"));
-        Assert.Equal("gggggg" + "s" + new string('-', 8), Icons());
+        Assert.Equal(new string('g', 13) + "b-", Icons());
         HealthBar.instance.UpdateHealth(45, 7);
         Assert.Equal("ggb" + new string('-', 12), Icons());
         HealthBar.instance.UpdateHealth(45, 3);
@@ -313,8 +313,8 @@ public class JobTests
         Assert.False(player);
 
         player = GameManager.instance.GetPlayer().GetComponent<Player>();
-        RunUntil(() => player.health < 20, 10);
-        Assert.Equal(19, player.health);
+        RunUntil(() => player.health < 40, 10);
+        Assert.Equal(39, player.health);
         Assert.Equal(1, Flying());
     }
 }
