@@ -53,6 +53,8 @@ public class JobTests
         typeof(Player).GetField("timer", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(player, 0f);
     }
 
+    private static bool OffScreen(Vector3 p) => Mathf.Abs(p.x) > 7.5f || Mathf.Abs(p.y) > 5;
+
     private static Enemy[] Enemies() => GameObject.FindGameObjectsWithTag("Enemy").Select(e => e.GetComponent<Enemy>()).ToArray();
 
     private static Transform Child(Component owner, string name) =>
@@ -92,8 +94,7 @@ public class JobTests
         Player player = StartGame();
         AudioSource music = GameManager.instance.GetComponent<AudioSource>();
         Assert.True(music.isPlaying && music.loop && music.clip.name == "song_main");
-        Vector3 first = Enemies().Single().transform.position;
-        Assert.True(Mathf.Abs(first.x) > 7.5f || Mathf.Abs(first.y) > 5, "the first enemy starts outside the screen");
+        Assert.True(OffScreen(Enemies().Single().transform.position), "the first enemy starts outside the screen");
 
         float start = Time.time;
         var waves = new List<(float, int)>();
@@ -205,8 +206,7 @@ public class JobTests
         Assert.Equal(36, player.health);
         RunUntil(() => !enemy.gameObject.activeSelf, 20, player);
         Assert.Contains("sound: enemy_coin", output.ToString());
-        Vector3 exit = enemy.transform.position;
-        Assert.True(Mathf.Abs(exit.x) > 7.5f || Mathf.Abs(exit.y) > 5, "left the screen");
+        Assert.True(OffScreen(enemy.transform.position), "left the screen");
         Assert.Equal(2, Enemies().Length);
     }
 
@@ -289,12 +289,13 @@ public class JobTests
         RunUntil(() => player.isDead, 10);
         Assert.Equal(0, player.health);
         Assert.Contains("sound: death", output.ToString());
-        Assert.True(player.GetComponent<Animator>().GetBool("isDead"));
+        Assert.Contains("isDead", player.GetComponent<Animator>().trueBools);
         Assert.False(Child(player, "Legs").gameObject.activeSelf);
         Enemy enemy = Enemies().Single();
         Play("seconds 13");
         Assert.Equal(1, GameObject.FindGameObjectWithTag("Lose").GetComponent<SpriteRenderer>().color.a, 3);
         Assert.False(enemy.gameObject.activeSelf);
+        Assert.True(OffScreen(enemy.transform.position), "ran off");
         Assert.Empty(Enemies());
     }
 

@@ -14,7 +14,7 @@ namespace UnityEngine
 
         internal float worldRadius => radius * transform.localScale.x;
 
-        public Bounds bounds => new Bounds { center = transform.position, size = Vector3.one * (2 * worldRadius) };
+        public Bounds bounds => new Bounds { size = Vector3.one * (2 * worldRadius) };
     }
 
     public static class Physics
@@ -41,7 +41,7 @@ namespace UnityEngine
         }
 
         public Ray ScreenPointToRay(Vector3 position) =>
-            new Ray { origin = ScreenToWorldPoint(new Vector3(position.x, position.y, 0)), direction = new Vector3(0, 0, 1) };
+            new Ray { origin = ScreenToWorldPoint(new Vector3(position.x, position.y, 0)) };
     }
 
     public static class Screen
@@ -82,8 +82,6 @@ namespace UnityEngine
         public void SetTrigger(string name) { lastTrigger = name; }
 
         public void SetBool(string name, bool value) { bools[name] = value; }
-
-        public bool GetBool(string name) => bools.TryGetValue(name, out bool value) && value;
 
         public IEnumerable<string> trueBools => bools.Where(b => b.Value).Select(b => b.Key);
     }
