@@ -1,4 +1,4 @@
-// One test a job of the game (../shared/JOBS.md), played through the example's scenes and commands,
+// One test a job of the game, played through the example's scenes and commands,
 // then the rules the jobs rest on that no job test passes through.
 using System.Collections.Generic;
 using System.IO;
