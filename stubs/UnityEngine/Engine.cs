@@ -90,7 +90,7 @@ namespace UnityEngine
             routines = new List<Routine>();
             sceneName = scene;
             builders[scene]();
-            Awake(Behaviours().ToList());
+            Awake(Behaviours());
         }
 
         private static bool Live(MonoBehaviour behaviour) => behaviour && behaviour.gameObject.activeInHierarchy;
