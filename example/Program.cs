@@ -99,8 +99,7 @@ namespace Example
         {
             output.WriteLine($"scene {Engine.sceneName}, {Time.time:0.00} s, screen {Screen.width}x{Screen.height}, mouse {(Vector2)Input.mousePosition}"
                 + (Camera.main ? $", camera {(Vector2)Camera.main.transform.position}" : ""));
-            foreach (SpriteRenderer sprite in Engine.Objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<SpriteRenderer>())
-                .Where(s => s != null && s.sprite != null).OrderBy(s => s.sortingOrder))
+            foreach (SpriteRenderer sprite in Engine.Active<SpriteRenderer>().Where(s => s.sprite != null).OrderBy(s => s.sortingOrder))
             {
                 Vector3 position = sprite.transform.position;
                 string line = $"  {sprite.gameObject.name,-16} ({position.x,6:0.00}, {position.y,6:0.00})  {sprite.sprite.name,-14}"

@@ -60,7 +60,7 @@ public class JobTests
     private static Transform Child(Component owner, string name) =>
         Enumerable.Range(0, owner.transform.childCount).Select(owner.transform.GetChild).First(t => t.gameObject.name == name);
 
-    private static int Flying() => Engine.Objects.Select(o => o.GetComponent<Coin>()).Count(c => c != null && c.isFlying);
+    private static int Flying() => Engine.Active<Coin>().Count(c => c.isFlying);
 
     [Fact]
     public void MenuSetsTheWindowPointsTheFistsAndOpensTheGame()
@@ -231,8 +231,7 @@ public class JobTests
         Shield(player);
         Play("space");
         Assert.Equal(38, player.health);
-        Coin coin = Engine.Objects.Select(o => o.GetComponent<Coin>()).Where(c => c != null)
-            .OrderBy(c => Vector3.Distance(c.transform.position, player.transform.position)).First();
+        Coin coin = Engine.Active<Coin>().OrderBy(c => Vector3.Distance(c.transform.position, player.transform.position)).First();
         RunUntil(() => coin.isActive, 9, player);
         Play("hold up");
         RunUntil(() => player.health == 39, 1, player);

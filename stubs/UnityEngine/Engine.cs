@@ -98,7 +98,8 @@ namespace UnityEngine
         private static List<MonoBehaviour> Behaviours() =>
             objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<MonoBehaviour>()).ToList();
 
-        internal static IEnumerable<T> Active<T>() where T : Component =>
+        /// <summary>The components of type T on the active objects of the current scene.</summary>
+        public static IEnumerable<T> Active<T>() where T : Component =>
             objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<T>()).Where(c => c != null);
 
         internal static void Awake(List<MonoBehaviour> behaviours)
