@@ -275,9 +275,9 @@ public abstract class Character : MonoBehaviour
 
     protected void ThrowPunchLeft()
     {
+        isChargingLeft = false;
         if (!isPunchingLeft)
         {
-            isChargingLeft = false;
             isPunchingLeft = true;
             StartCoroutine(ThrowPunch(fistLeft));
         }
@@ -285,9 +285,9 @@ public abstract class Character : MonoBehaviour
 
     protected void ThrowPunchRight()
     {
+        isChargingRight = false;
         if (!isPunchingRight)
         {
-            isChargingRight = false;
             isPunchingRight = true;
             StartCoroutine(ThrowPunch(fistRight));
         }
@@ -537,6 +537,12 @@ public abstract class Character : MonoBehaviour
 
     public IEnumerator RollToPosition(Vector3 position)
     {
+        // A roll that interrupts another starts once that one has seen the flag and stopped.
+        while (isRolling)
+        {
+            yield return new WaitForEndOfFrame();
+        }
+
         float startTime = Time.time;
         isRolling = true;
 

@@ -146,14 +146,17 @@ public class JobTests
         enemy.transform.position = new Vector3(2, 0, 0);
         Aim(enemy.transform.position);
         Shielded(player, 2 / 60f);
-        Play("click left");
+        Play("click left", "click right");
         RunUntil(() => enemy.health < 3, 0.5f, player);
         Assert.Equal(2, enemy.health);
         Assert.Contains("sound: punch_", output.ToString());
         Assert.NotEqual(new Vector3(0, 0, -10), Camera.main.transform.position);
         float hitAt = enemy.transform.position.x;
+        // The right fist lands while the first knockback still rolls, and knocks it back again.
+        RunUntil(() => enemy.health < 2, 0.5f, player);
+        Assert.Equal(1, enemy.health);
         Shielded(player, 0.25f);
-        Assert.True(enemy.transform.position.x > hitAt + 0.2f, "knocked back");
+        Assert.True(enemy.transform.position.x > hitAt + 0.4f, "knocked back twice");
         Assert.Equal(new Vector3(0, 0, -10), Camera.main.transform.position);
         Assert.Equal(new Vector3(0.4f, -0.15f, 0), Child(player, "FistLeft").localPosition);
 
