@@ -188,7 +188,7 @@ namespace UnityEngine
         internal static GameObject Clone(GameObject source, Dictionary<Object, Object> copies)
         {
             GameObject copy = CloneObjects(source, source.name + "(Clone)", copies);
-            foreach (var pair in copies.ToList())
+            foreach (var pair in copies)
             {
                 if (pair.Key is Component original) CopyFields(original, (Component)pair.Value, copies);
             }
