@@ -527,7 +527,7 @@ public abstract class Character : MonoBehaviour
         if (CompareTag("Player"))
         {
             isInvuln = true;
-            HealthBar.instance.UpdateHealth((float)maxHealth, (float)health);
+            HealthBar.instance.UpdateHealth(maxHealth, health);
             for (int i = 0; i < str; i++)
             {
                 DropCoin();

@@ -24,7 +24,7 @@ public class Coin : MonoBehaviour
     void Update()
     {
         // Lower on screen draws in front; y of 1.23 gives sorting order -123.
-        GetComponent<SpriteRenderer>().sortingOrder = Mathf.RoundToInt((float)transform.position.y * 100) * -1;
+        GetComponent<SpriteRenderer>().sortingOrder = Mathf.RoundToInt(transform.position.y * 100) * -1;
     }
 
     public int GetValue()

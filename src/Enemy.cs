@@ -192,7 +192,7 @@ public class Enemy : Character
         GameManager.instance.PlayEnemyDeath();
 
         // Drawn 50 below its usual order so bodies stay behind living characters.
-        GetComponent<SpriteRenderer>().sortingOrder = Mathf.RoundToInt((float)transform.position.y * 100) * -1 - 50;
+        GetComponent<SpriteRenderer>().sortingOrder = Mathf.RoundToInt(transform.position.y * 100) * -1 - 50;
 
         fistLeft.SetActive(false);
         fistRight.SetActive(false);
@@ -222,7 +222,7 @@ public class Enemy : Character
     /// </summary>
     public void KillMe()
     {
-        GetComponent<SpriteRenderer>().sortingOrder = Mathf.RoundToInt((float)transform.position.y * 100) * -1 - 50;
+        GetComponent<SpriteRenderer>().sortingOrder = Mathf.RoundToInt(transform.position.y * 100) * -1 - 50;
 
         fistLeft.SetActive(false);
         fistRight.SetActive(false);
