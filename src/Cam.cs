@@ -30,9 +30,8 @@ public class Cam : MonoBehaviour
     /// </summary>
     public IEnumerator ShakeCamera(float intensity)
     {
-        float adjustedIntensity = intensity;
-        float shakePower = maxShakePower * adjustedIntensity;
-        float shakeDuration = maxShakeDuration * adjustedIntensity;
+        float shakePower = maxShakePower * intensity;
+        float shakeDuration = maxShakeDuration * intensity;
 
         // Only the upper end is capped; an intensity of zero or below skips the loop entirely.
         shakePower = Mathf.Min(shakePower, maxShakePower); // Ensure it doesn't exceed maxShakePower

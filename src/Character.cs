@@ -507,12 +507,9 @@ public abstract class Character : MonoBehaviour
             GameManager.instance.PlayPunch();
         }
 
-        Vector3 tempPos = transform.position;
-        Vector3 closeness = fist.transform.position;
-
         // Knockback equals the vector from fist to body, so a fist 0.5 units away pushes 0.5
         // units.
-        Vector3 additionalSpace = tempPos - closeness;
+        Vector3 additionalSpace = transform.position - fist.transform.position;
 
         StartCoroutine(RollToPosition(new Vector3(transform.position.x + additionalSpace.x, transform.position.y + additionalSpace.y, transform.position.z)));
 

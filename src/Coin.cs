@@ -113,7 +113,6 @@ public class Coin : MonoBehaviour
         }
 
         GetComponent<Animator>().speed = 0.75f;
-        Coin coinScript = GetComponent<Coin>();
 
         Color alphaBot = GetComponent<SpriteRenderer>().color;
         alphaBot.a = 1.0f;
@@ -129,7 +128,6 @@ public class Coin : MonoBehaviour
         transform.position = new Vector3(from.x, from.y, transform.position.z);
 
         GetComponent<Animator>().speed = 0.75f;
-        Coin coinScript = GetComponent<Coin>();
 
         Color alphaBot = GetComponent<SpriteRenderer>().color;
         alphaBot.a = 1.0f;

@@ -273,9 +273,7 @@ public class GameManager : MonoBehaviour
 
     public GameObject AddCoin(Vector3 pos)
     {
-        Transform temp = Instantiate(coin, pos, Quaternion.identity);
-
-        return temp.gameObject;
+        return Instantiate(coin, pos, Quaternion.identity).gameObject;
     }
 
     public void RemoveEnemy(GameObject enemy)
