@@ -91,8 +91,8 @@ public abstract class Character : MonoBehaviour
             float x = target.x - transform.position.x;
             float y = target.y - transform.position.y;
 
-            int order1 = 1;
-            int order2 = 1;
+            int fistLeftOrder = 1;
+            int fistRightOrder = 1;
 
             if (coinsInRange.Count > 0)
             {
@@ -172,31 +172,31 @@ public abstract class Character : MonoBehaviour
             // up, both in front facing down, and one on each side when facing sideways.
             if (direction == Direction.Up)
             {
-                order1 = -1;
-                order2 = -1;
+                fistLeftOrder = -1;
+                fistRightOrder = -1;
             }
             else if (direction == Direction.Down)
             {
-                order1 = 1;
-                order2 = 1;
+                fistLeftOrder = 1;
+                fistRightOrder = 1;
             }
             else if (direction == Direction.Left)
             {
-                order1 = -1;
-                order2 = 1;
+                fistLeftOrder = -1;
+                fistRightOrder = 1;
             }
             else if (direction == Direction.Right)
             {
-                order1 = 1;
-                order2 = -1;
+                fistLeftOrder = 1;
+                fistRightOrder = -1;
             }
 
             // Lower on screen draws on top. At y = 1.234 the body gets -123 and the fists -124 or
             // -122, so positions closer than 0.01 can share an order.
             GetComponent<SpriteRenderer>().sortingOrder = Mathf.RoundToInt(transform.position.y * 100) * -1;
             legs.GetComponent<SpriteRenderer>().sortingOrder = Mathf.RoundToInt(transform.position.y * 100) * -1;
-            fistLeft.GetComponent<SpriteRenderer>().sortingOrder = Mathf.RoundToInt(transform.position.y * 100) * -1 + order1;
-            fistRight.GetComponent<SpriteRenderer>().sortingOrder = Mathf.RoundToInt(transform.position.y * 100) * -1 + order2;
+            fistLeft.GetComponent<SpriteRenderer>().sortingOrder = Mathf.RoundToInt(transform.position.y * 100) * -1 + fistLeftOrder;
+            fistRight.GetComponent<SpriteRenderer>().sortingOrder = Mathf.RoundToInt(transform.position.y * 100) * -1 + fistRightOrder;
         }
     }
 
