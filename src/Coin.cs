@@ -95,28 +95,28 @@ public class Coin : MonoBehaviour
     {
         transform.position = new Vector3(center.x, center.y, transform.position.z);
 
-        bool containsRespawn = false;
+        bool isOutsideRadius = false;
         Vector3 tempPos = Camera.main.ScreenToWorldPoint(new Vector3(Random.Range(0, Screen.width), Random.Range(0, Screen.height), 0));
-        while (!containsRespawn)
+        while (!isOutsideRadius)
         {
             // Rerolls until the point falls outside the circle; a radius wider than the whole
             // screen never ends the loop.
             if (Mathf.Sqrt(Mathf.Pow(Mathf.Abs(tempPos.x - center.x), 2) + Mathf.Pow(Mathf.Abs(tempPos.y - center.y), 2)) < radius)
             {
-                containsRespawn = false;
+                isOutsideRadius = false;
                 tempPos = Camera.main.ScreenToWorldPoint(new Vector3(Random.Range(0, Screen.width), Random.Range(0, Screen.height), 0));
             }
             else
             {
-                containsRespawn = true;
+                isOutsideRadius = true;
             }
         }
 
         GetComponent<Animator>().speed = 0.75f;
 
-        Color alphaBot = GetComponent<SpriteRenderer>().color;
-        alphaBot.a = 1.0f;
-        GetComponent<SpriteRenderer>().color = alphaBot;
+        Color newColor = GetComponent<SpriteRenderer>().color;
+        newColor.a = 1.0f;
+        GetComponent<SpriteRenderer>().color = newColor;
         StartCoroutine(Fly(new Vector3(tempPos.x, tempPos.y, transform.position.z)));
     }
 
@@ -129,9 +129,9 @@ public class Coin : MonoBehaviour
 
         GetComponent<Animator>().speed = 0.75f;
 
-        Color alphaBot = GetComponent<SpriteRenderer>().color;
-        alphaBot.a = 1.0f;
-        GetComponent<SpriteRenderer>().color = alphaBot;
+        Color newColor = GetComponent<SpriteRenderer>().color;
+        newColor.a = 1.0f;
+        GetComponent<SpriteRenderer>().color = newColor;
         StartCoroutine(Fly(new Vector3(to.x, to.y, transform.position.z)));
     }
 
