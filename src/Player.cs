@@ -96,11 +96,11 @@ public class Player : Character
 
     public override void CoinPickup(GameObject coin)
     {
-        Coin temp = coin.GetComponent<Coin>();
-        health += temp.GetValue();
+        Coin coinScript = coin.GetComponent<Coin>();
+        health += coinScript.GetValue();
         HealthBar.instance.UpdateHealth(maxHealth, health);
         GameManager.instance.PlayCoinCollect();
-        temp.Hooray();
+        coinScript.Hooray();
     }
 
     private Vector2 GetInputs()
